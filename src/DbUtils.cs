@@ -103,8 +103,8 @@ namespace DbUtilsModule
 
 
         /// <summary>
-        /// Expects at least one row. An unknown name throws IndexOutOfRangeException, which is not
-        /// caught. If names are duplicated, the first row is used.
+        /// An unknown name shows a message and returns 0. If names are duplicated, the first row is
+        /// used.
         /// </summary>
         public static int FindVendorGroupIDFromVendorGroupName(OdbcConnection conn, CDBUtil dbFunc, string szVendorGroupName)
         {
@@ -114,7 +114,7 @@ namespace DbUtilsModule
             {
                 DataTable dtb = dbFunc.List(sqlStr, conn);
 
-                if (dtb.Rows[0][0] == DBNull.Value)
+                if (dtb.Rows.Count == 0 || dtb.Rows[0][0] == DBNull.Value)
                 {
                     MessageBox.Show("Error! ไม่พบ VendorGroupID จาก VendorGroupName=" + szVendorGroupName,
                                     "< Error >", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -238,7 +238,7 @@ namespace DbUtilsModule
             {
                 DataTable dtb = dbFunc.List(sqlStr, conn);
 
-                if (dtb.Rows[0][0] == DBNull.Value)
+                if (dtb.Rows.Count == 0 || dtb.Rows[0][0] == DBNull.Value)
                 {
                     MessageBox.Show("Error! ไม่พบ PaymenID จาก PaymentName=" + szTermPayment,
                                     "< Error >", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1308,10 +1308,7 @@ namespace DbUtilsModule
                 iUnitSmallRatio = GetUnitSmallRatioFromMaterialID(conn, dbFunc, dbTrans, iMaterialID, i - 1);
                 fMod = fSmallAmount / iUnitSmallRatio;
 
-                // The strict greater-than means a quotient of exactly 1 is skipped at that level.
-                // The amount then falls through to the next smaller unit, where it shows as a
-                // multiple of that unit instead.
-                if (fMod > 1)
+                if (fMod >= 1)
                 {
                     f = fMod;
                     // Only the first pass, which is the largest unit, is floored to a whole count,
