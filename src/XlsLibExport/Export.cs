@@ -11,7 +11,7 @@ namespace XlsLibExport
         public enum ExportFormat : int
         {
             Excel = 1
-        };
+        }
 
 
         /// <summary>
