@@ -4,7 +4,7 @@
 CREATE OR REPLACE TABLE VendorGroup (VendorGroupID int, VendorGroupName varchar(100), ShopID int);
 CREATE OR REPLACE TABLE Provinces (ProvinceID int, ProvinceName varchar(100), LangID int);
 CREATE OR REPLACE TABLE TermOfPayment (TermOfPaymentID int, Description varchar(100), LangID int);
-CREATE OR REPLACE TABLE Document (DocumentID int, ShopID int, DocumentDate date, Remark varchar(255), DocumentTypeID int,
+CREATE OR REPLACE TABLE Document (DocumentID int, ShopID int, DocumentDate datetime, Remark varchar(255), DocumentTypeID int,
     DocumentNumber int, DocumentYear int, DocumentMonth int, DocumentStatus int, ProductLevelID int, InputBy int, DocumentIDRef int);
 CREATE OR REPLACE TABLE DocDetail (DocDetailID int, DocumentID int, ShopID int, ProductID int, ProductNetPrice decimal(18,4),
     UnitSmallAmount decimal(18,4));

@@ -198,8 +198,7 @@ namespace DbUtilsModule
 
 
         /// <summary>
-        /// An empty result throws IndexOutOfRangeException, which is not handled here, unlike a
-        /// NULL description, which returns an empty string.
+        /// An unknown ID, or a NULL description, returns an empty string.
         /// </summary>
         public static string FindTermOfPayment(OdbcConnection conn, CDBUtil dbFunc, string szTermPaymentID, int iLangID)
         {
@@ -209,7 +208,7 @@ namespace DbUtilsModule
             {
                 DataTable dtb = dbFunc.List(sqlStr, conn);
 
-                if (dtb.Rows[0][0] == DBNull.Value)
+                if (dtb.Rows.Count == 0 || dtb.Rows[0][0] == DBNull.Value)
                     return "";
 
                 return dtb.Rows[0][0].ToString();
@@ -298,6 +297,9 @@ namespace DbUtilsModule
             {
                 dtb = dbFunc.List(sqlStr, conn);
 
+                if (dtb.Rows.Count == 0)
+                    return "";
+
                 return dtb.Rows[0][0].ToString();    // ClientAssessDateTime
 
             }
@@ -324,6 +326,9 @@ namespace DbUtilsModule
             try
             {
                 dtb = dbFunc.List(sqlStr, conn);
+
+                if (dtb.Rows.Count == 0)
+                    return "";
 
                 return dtb.Rows[0][0].ToString();
 
@@ -352,6 +357,9 @@ namespace DbUtilsModule
             try
             {
                 dtb = dbFunc.List(sqlStr, conn);
+
+                if (dtb.Rows.Count == 0)
+                    return "";
 
                 return dtb.Rows[0][0].ToString();
 
@@ -611,13 +619,11 @@ namespace DbUtilsModule
                     dtb = dbFunc.List(sqlStr, conn, dbTrans);
 
                 // GROUP BY on a single product yields either no row or one row. No row means no
-                // confirmed movements in the range, and the price comes back as 0.
-                if (dtb.Rows.Count == 0) return 0;
+                // confirmed movements in the range, and a SUM over NULL prices gives DBNull; the
+                // price comes back as 0 for both.
+                if (dtb.Rows.Count == 0 || dtb.Rows[0][0] == DBNull.Value) return 0;
 
                 fUnitNetPrice = 0;
-                // A SUM over rows whose values are all NULL returns DBNull, and DBNull.ToString()
-                // is empty, so float.Parse throws FormatException. That exception is not caught
-                // here.
                 fUnitNetPrice = float.Parse(dtb.Rows[0][0].ToString());
 
                 if (fUnitNetPrice == 0) return 0;
@@ -1308,15 +1314,13 @@ namespace DbUtilsModule
                 iUnitSmallRatio = GetUnitSmallRatioFromMaterialID(conn, dbFunc, dbTrans, iMaterialID, i - 1);
                 fMod = fSmallAmount / iUnitSmallRatio;
 
-                if (fMod >= 1)
+                if (fMod >= 1 || (i == 1 && fMod > 0)) // A fraction left over stays in the smallest unit
                 {
                     f = fMod;
-                    // Only the first pass, which is the largest unit, is floored to a whole count,
-                    // and only when more than one unit level exists. Later levels keep their
-                    // fractional quotient, so the fraction ends up in the smaller unit. Example:
-                    // ratios 1 and 12 with 30.5 give 2 at ratio 12 (remainder 6.5), then 6.5 at
-                    // ratio 1.
-                    if (i > (iTotalAmountOfUnit - 1) && iTotalAmountOfUnit != 1) // **
+                    // Every unit but the smallest is floored to a whole count, so the fraction
+                    // ends up in the smallest unit. Example: ratios 1, 12 and 144 with 300.5 give
+                    // 2 at ratio 144, 1 at ratio 12, then 0.5 at ratio 1.
+                    if (i > 1) // **
                         f = Convert.ToInt32(Math.Floor(fMod));
 
                     szResult = szResult + f + " " + GetUnitNameRatioFromMaterialID(conn, dbFunc, dbTrans, iMaterialID, i - 1) + "  ";

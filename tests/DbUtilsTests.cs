@@ -39,6 +39,7 @@ public class DbUtilsTests : TestDb
         Assert.Equal("- ไม่พบกลุ่มผู้จัดจำหน่าย-", DbUtils.FindVendorGroupName(conn, dbFunc, "4", 1));
         Assert.Equal("", DbUtils.FindProvinceName(conn, dbFunc, "10", 2));
         Assert.Equal("0", DbUtils.FindProvinceIDFromProvinceName(conn, dbFunc, "Nowhere"));
+        Assert.Equal("", DbUtils.FindTermOfPayment(conn, dbFunc, "2", 2));
     }
 
     [Fact]
@@ -70,6 +71,9 @@ public class DbUtilsTests : TestDb
                    DbUtils.GetCreateStaffIDFromDocumentID(conn, dbFunc, null, 100, 1, 6);
         }).Count);
         Assert.Equal(0, iSum);
+        Assert.Equal("", DbUtils.GetDocDateFromDocumentID(conn, dbFunc, 999, 1));
+        Assert.Equal("", DbUtils.GetRemarkFromDocumentID(conn, dbFunc, 999, 1));
+        Assert.Equal("", DbUtils.GetDocumentTypeName(conn, dbFunc, 1, 2, 1));
     }
 
     [Fact]
@@ -126,6 +130,10 @@ public class DbUtilsTests : TestDb
         Assert.Equal(102, DbUtils.GetDocIDFromLastDocDateOfDocType(conn, dbFunc, 10, 2, 1, 5));
         Assert.True(DbUtils.CheckLastUpdateMonthly(conn, dbFunc, ref dtLast, 1, 5));
         Assert.Equal(new DateTime(2026, 2, 28), dtLast);
+
+        Insert("Document", 105, 1, new DateTime(2026, 2, 28, 18, 30, 0), "recount", 10, 2, 2026, 2, 2, 5, 42, 0);
+        Assert.Equal(new DateTime(2026, 2, 28, 18, 30, 0), Convert.ToDateTime(DbUtils.GetLastDocDateFromDocType(conn, dbFunc, 10, 2, 1, 5)));
+        Assert.Equal(105, DbUtils.GetDocIDFromLastDocDateOfDocType(conn, dbFunc, 10, 2, 1, 5));
     }
 
     [Fact]
@@ -191,6 +199,8 @@ public class DbUtilsTests : TestDb
         Assert.Equal(25f, DbUtils.CalcProductPricePerSmallUnit(conn, dbFunc, null, 7, 5, dtStart, dtEnd));
         Assert.Equal(0f, DbUtils.CalcProductPricePerSmallUnit(conn, dbFunc, null, 7, 6, dtStart, dtEnd));
         Assert.Equal(0f, DbUtils.CalcProductPricePerSmallUnit(conn, dbFunc, null, 7, 5, dtStart.AddMonths(-1), dtStart.AddDays(-1)));
+        dbFunc.sqlExecute("INSERT INTO DocDetail VALUES (9, 100, 1, 10, NULL, 5)", conn);
+        Assert.Equal(0f, DbUtils.CalcProductPricePerSmallUnit(conn, dbFunc, null, 10, 5, dtStart, dtEnd));
     }
 
     [Fact]
@@ -242,6 +252,7 @@ public class DbUtilsTests : TestDb
         Assert.Equal("2 gross  1 dozen  ", DbUtils.ConvertSmallUnitToStringUnitRatio(conn, dbFunc, null, 7, 300));
         Assert.Equal("1 piece  ", DbUtils.ConvertSmallUnitToStringUnitRatio(conn, dbFunc, null, 7, 1));
         Assert.Equal("2 dozen  6.5 bottle  ", DbUtils.ConvertSmallUnitToStringUnitRatio(conn, dbFunc, null, 8, 30.5f));
+        Assert.Equal("2 gross  1 dozen  0.5 piece  ", DbUtils.ConvertSmallUnitToStringUnitRatio(conn, dbFunc, null, 7, 300.5f));
         Assert.Equal("0.5 bottle  ", DbUtils.ConvertSmallUnitToStringUnitRatio(conn, dbFunc, null, 8, 0.5f));
     }
 
