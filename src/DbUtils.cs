@@ -669,12 +669,12 @@ namespace DbUtilsModule
 
                     return fResult;
                 }
-                catch (DivideByZeroException odbcEx)
+                catch (DivideByZeroException divEx)
                 {
                     Log.WriteLog("***Error - DbUtils() - CalcProductPricePerSmallUnit().");
                     Log.WriteLog("** Error - Error divide by zero ! Sum of Unit Small Amount is zero (0).");
                     Log.WriteLog("** Error SQL : " + sqlStr);
-                    Log.WriteLog("*  Error : " + odbcEx.Message);
+                    Log.WriteLog("*  Error : " + divEx.Message);
                     Log.WriteLog("");
 
                     MessageBox.Show("Error divide by zero ! Sum of Unit Small Amount is zero (0).\r\n\r\nไม่พบข้อมูลรายการยกยอดมา ของ ProductID=" + iProductID,
@@ -1258,7 +1258,7 @@ namespace DbUtilsModule
             }
 
 
-            int iMod;
+            int iUnitCount;
 
             // Walks the unit levels from largest ratio down to the smallest, taking whole counts
             // of each and carrying the remainder. Example: ratios 1, 12, 144 and 300 small units
@@ -1267,15 +1267,15 @@ namespace DbUtilsModule
             for (int i = iTotalAmountOfUnit; i > 0; i--)
             {
                 iUnitSmallRatio = GetUnitSmallRatioFromMaterialID(conn, dbFunc, dbTrans, iMaterialID, i - 1);
-                // Integer division, so this is the whole count of the current unit, not a modulus.
+                // Integer division, so this is the whole count of the current unit.
                 // A ratio of zero stored in UnitRatio throws DivideByZeroException here, and
                 // nothing in this method catches it.
-                iMod = iSmallAmount / iUnitSmallRatio;
+                iUnitCount = iSmallAmount / iUnitSmallRatio;
 
-                if (iMod != 0)
+                if (iUnitCount != 0)
                 {
-                    szResult = szResult + iMod + " " + GetUnitNameRatioFromMaterialID(conn, dbFunc, dbTrans, iMaterialID, i - 1) + "  ";
-                    iSmallAmount = iSmallAmount - (iMod * iUnitSmallRatio);
+                    szResult = szResult + iUnitCount + " " + GetUnitNameRatioFromMaterialID(conn, dbFunc, dbTrans, iMaterialID, i - 1) + "  ";
+                    iSmallAmount = iSmallAmount - (iUnitCount * iUnitSmallRatio);
                 }
             }
 
@@ -1306,26 +1306,26 @@ namespace DbUtilsModule
             }
 
 
-            float fMod;
-            float f;
+            float fQuotient;
+            float fUnitCount;
 
             for (int i = iTotalAmountOfUnit; i > 0; i--)
             {
                 iUnitSmallRatio = GetUnitSmallRatioFromMaterialID(conn, dbFunc, dbTrans, iMaterialID, i - 1);
-                fMod = fSmallAmount / iUnitSmallRatio;
+                fQuotient = fSmallAmount / iUnitSmallRatio;
 
-                if (fMod >= 1 || (i == 1 && fMod > 0)) // A fraction left over stays in the smallest unit
+                if (fQuotient >= 1 || (i == 1 && fQuotient > 0)) // A fraction left over stays in the smallest unit
                 {
-                    f = fMod;
+                    fUnitCount = fQuotient;
                     // Every unit but the smallest is floored to a whole count, so the fraction
                     // ends up in the smallest unit. Example: ratios 1, 12 and 144 with 300.5 give
                     // 2 at ratio 144, 1 at ratio 12, then 0.5 at ratio 1.
                     if (i > 1) // **
-                        f = Convert.ToInt32(Math.Floor(fMod));
+                        fUnitCount = Convert.ToInt32(Math.Floor(fQuotient));
 
-                    szResult = szResult + f + " " + GetUnitNameRatioFromMaterialID(conn, dbFunc, dbTrans, iMaterialID, i - 1) + "  ";
+                    szResult = szResult + fUnitCount + " " + GetUnitNameRatioFromMaterialID(conn, dbFunc, dbTrans, iMaterialID, i - 1) + "  ";
 
-                    fSmallAmount = fSmallAmount - (f * iUnitSmallRatio);
+                    fSmallAmount = fSmallAmount - (fUnitCount * iUnitSmallRatio);
                 }
             }
 
