@@ -623,7 +623,6 @@ namespace DbUtilsModule
                 // price comes back as 0 for both.
                 if (dtb.Rows.Count == 0 || dtb.Rows[0][0] == DBNull.Value) return 0;
 
-                fUnitNetPrice = 0;
                 fUnitNetPrice = float.Parse(dtb.Rows[0][0].ToString());
 
                 if (fUnitNetPrice == 0) return 0;
@@ -655,7 +654,6 @@ namespace DbUtilsModule
                 // to the caller.
                 if (dtb.Rows[0][0] == DBNull.Value) return 0;
 
-                fSmallAmount = 0;
                 fSmallAmount = float.Parse(dtb.Rows[0][0].ToString());
 
                 if (fSmallAmount == 0) return 0;
@@ -2024,7 +2022,6 @@ namespace DbUtilsModule
             // Get DtG
             DataTable dtGrd = (DataTable)dataGrid.DataSource;
             int iGrdCol = dtGrd.Columns.Count;
-            int iGrdRow = dtGrd.Rows.Count;
 
             if (bUseSettingDlg == true)
             {
