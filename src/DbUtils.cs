@@ -136,7 +136,7 @@ namespace DbUtilsModule
                 return 0;
             }
 
-        }
+        } // End FindVendorGroupIDFromVendorGroupName.
 
 
         public static string FindProvinceName(OdbcConnection conn, CDBUtil dbFunc, string szProvinceID, int iLangID)
@@ -440,7 +440,7 @@ namespace DbUtilsModule
             }
 
 
-        } // End GetMaxDocDetailID.
+        } // End GetMaxDocDetailIDFromDocDetail.
 
 
         public static int GetMaxDocDetailIDFromDocDetail(OdbcConnection conn, CDBUtil dbFunc, OdbcTransaction dbTrans, int iShopID, int iDocumentID)
@@ -467,7 +467,7 @@ namespace DbUtilsModule
             }
 
 
-        } // End GetMaxDocDetailID.
+        } // End GetMaxDocDetailIDFromDocDetail.
 
 
         /// <summary>
